@@ -1,0 +1,21 @@
+using SituationBoard.ViewModels;
+using System.Windows.Controls;
+
+namespace SituationBoard.Components
+{
+    /// <summary>
+    /// Interaction logic for SituationBoardBox.xaml
+    /// </summary>
+    public partial class SituationBoardBox : UserControl
+    {
+        /// <summary>
+        /// Only the markup is loaded. Named elements exist only after InitializeComponent.
+        /// </summary>
+        public SituationBoardBox()
+        {
+            InitializeComponent();
+           
+        }
+
+    }
+}

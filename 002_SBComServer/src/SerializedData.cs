@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+
+namespace SBComServer {
+    /// <summary>
+    /// Root object of the XML data files; public fields are needed so XmlSerializer writes them.
+    /// </summary>
+    public class SerializedData {
+        public List<RawSubject> RawSubjects = new List<RawSubject>();
+        public List<RawBoxData> RawBoxDatas = new List<RawBoxData>();
+        public List<Box> Boxes = new List<Box>();
+        public List<Column> Columns = new List<Column>();
+
+        public SerializedData() {
+        }
+
+        /// <summary>
+        /// Flattens subjects into parallel lists; Boxes and Columns share the incident's lists
+        /// rather than copying them.
+        /// </summary>
+        public SerializedData(IncidentData data) {
+            foreach (Subject allSubject in data.AllSubjects) {
+                RawSubjects.Add(new RawSubject(allSubject.Id, allSubject.Name, allSubject.DOB));
+                foreach (BoxData box in allSubject.Boxes)
+                    RawBoxDatas.Add(new RawBoxData(box.BoxID, box.SubjectID, box.Text));
+            }
+            Boxes = data.Boxes;
+            Columns = data.PrimaryLayout;
+        }
+    }
+}
