@@ -687,7 +687,7 @@ namespace SBComServer
 
                 datamessage += "BD";
                 foreach (BoxData tbd in subject.Boxes) {
-                    datamessage += DataBreak + tbd.BoxID.ToString() + tbd.Text;
+                    datamessage += DataBreak + tbd.BoxID.ToString() + DataBreak + tbd.Text;
                 }
                 datamessage += MessageBreak;
             }
@@ -710,7 +710,7 @@ namespace SBComServer
                     else {
                         datamessage += "NULL";
                     }
-                    datamessage += DataBreak + tempCol.WidthValue.ToString() + DataBreak + tempCol.WidthValue.ToString() + DataBreak + tempCol.TopValue.ToString() + DataBreak + tempCol.BottomValue.ToString();
+                    datamessage += DataBreak + tempCol.WidthValue.ToString() + DataBreak + tempCol.TopValue.ToString() + DataBreak + tempCol.BottomValue.ToString();
                 }
             }
             datamessage += EndOfMessage;
