@@ -1,6 +1,7 @@
 using SituationBoard.TCP;
 using System.Linq;
 using System.Timers;
+using Timer = System.Timers.Timer;
 
 namespace SituationBoard.Models
 {
