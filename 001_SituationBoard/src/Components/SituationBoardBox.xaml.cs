@@ -1,4 +1,5 @@
 using SituationBoard.ViewModels;
+using System.Windows;
 using System.Windows.Controls;
 
 namespace SituationBoard.Components
@@ -15,6 +16,11 @@ namespace SituationBoard.Components
         {
             InitializeComponent();
            
+        }
+
+        private void TextBox_LostFocus(object sender, RoutedEventArgs e)
+        {
+            ((SituationBoardBoxViewModel)DataContext).TextBoxLostFocus.Execute(null);
         }
 
     }

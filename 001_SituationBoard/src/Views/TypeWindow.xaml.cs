@@ -30,6 +30,11 @@ namespace SituationBoard.Views
             Close();
         }
 
+        private void TextBox_LostFocus(object sender, RoutedEventArgs e)
+        {
+            _situationBoardBoxViewModel.TextBoxLostFocus.Execute(null);
+        }
+
         private void OnClosing(object? sender, CancelEventArgs c)
         {
             // Clears the shared HelperStore reference so that it no longer points at a closed
