@@ -74,7 +74,8 @@ namespace SBComServer {
                 defaultBoxes.Add((Box)box.Clone());
             foreach (Column column in serializedData2.Columns)
                 defaultColumns.Add((Column)column.Clone());
-            if (flag1)
+            // A defaults file that exists but could not be read is left as it is.
+            if (flag1 && !File.Exists(DefaultPath))
                 WriteData(serializedData2, 1);
             if (CheckIncidentFileExists(IncidentPath))
                 serializedData2 = GetSerializedData(IncidentPath);
@@ -95,10 +96,8 @@ namespace SBComServer {
                 xmlSerializer.UnknownNode += new XmlNodeEventHandler(serializer_UnknownNode);
                 xmlSerializer.UnknownAttribute +=
                     new XmlAttributeEventHandler(serializer_UnknownAttribute);
-                FileStream fileStream = new FileStream(path, FileMode.Open);
-                serializedData = (SerializedData)xmlSerializer.Deserialize(fileStream);
-                fileStream.Close();
-                fileStream.Dispose();
+                using (FileStream fileStream = new FileStream(path, FileMode.Open))
+                    serializedData = (SerializedData)xmlSerializer.Deserialize(fileStream);
             } catch (Exception ex) {
                 Logging.Log("Error retrieving data file: <Message> - " + ex.Message);
             }
@@ -116,10 +115,8 @@ namespace SBComServer {
                     xmlSerializer.UnknownNode += new XmlNodeEventHandler(serializer_UnknownNode);
                     xmlSerializer.UnknownAttribute +=
                         new XmlAttributeEventHandler(serializer_UnknownAttribute);
-                    FileStream fileStream = new FileStream(SettingsPath, FileMode.Open);
-                    settings = (Settings)xmlSerializer.Deserialize(fileStream);
-                    fileStream.Close();
-                    fileStream.Dispose();
+                    using (FileStream fileStream = new FileStream(SettingsPath, FileMode.Open))
+                        settings = (Settings)xmlSerializer.Deserialize(fileStream);
                 } catch (Exception ex) {
                     Logging.Log(
                         "Error retrieving Settings file: <Message> - " + ex.Message);
@@ -165,10 +162,8 @@ namespace SBComServer {
             List<string> paths = new List<string> { SettingsPath, DefaultPath, IncidentPath };
             XmlSerializer xmlSerializer = new XmlSerializer(data.GetType());
             try {
-                TextWriter textWriter = new StreamWriter(paths[pathid]);
-                xmlSerializer.Serialize(textWriter, data);
-                textWriter.Close();
-                textWriter.Dispose();
+                using (TextWriter textWriter = new StreamWriter(paths[pathid]))
+                    xmlSerializer.Serialize(textWriter, data);
             } catch (Exception ex) {
                 Logging.Log("Error writing " + paths[pathid] + " data file: <Message> - " + ex.Message);
             }
