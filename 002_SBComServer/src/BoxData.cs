@@ -66,6 +66,7 @@ namespace SBComServer {
         private void Timer_Elapsed(object sender, ElapsedEventArgs e) {
             Timer.Stop();
             BeingEdited = false;
+            UpdateTimerElapsed?.Invoke();
         }
     }
 }

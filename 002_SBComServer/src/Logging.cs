@@ -108,9 +108,10 @@ namespace SBComServer {
                     using (StreamWriter streamWriter = File.AppendText(LogPath))
                         streamWriter.WriteLine(now.ToString("F") + " -- " + text);
                 } catch {
-                    // On a write failure this line is lost; a second worker is queued while this
-                    // one keeps draining, so two workers may run at once.
+                    // On a write failure this line is lost; a new worker carries on with the queue
+                    // in place of this one, so only one worker runs at a time.
                     ThreadPool.UnsafeQueueUserWorkItem(new WaitCallback(ProcessQueuedItems), null);
+                    break;
                 }
             }
         }
