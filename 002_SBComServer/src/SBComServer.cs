@@ -83,13 +83,23 @@ namespace SBComServer
 
             AcceptThread = new Thread(async () => {
                 while (IsIncidentActive()) {
-                    Socket clientSocket = await serverSocket.AcceptAsync();
+                    Socket clientSocket;
+                    try {
+                        clientSocket = await serverSocket.AcceptAsync();
+                    }
+                    catch (Exception) {
+                        // EndIncident closed the listening socket
+                        break;
+                    }
                     if (IsIncidentActive()) {
-                        ServerHelper.ClientSockets.Add(clientSocket);
+                        lock (ServerHelper.ClientSockets) {
+                            ServerHelper.ClientSockets.Add(clientSocket);
+                        }
                         Logging.Log($"Accepted connection from {clientSocket.RemoteEndPoint}");
 
                         Thread thread = new Thread(() => {
                             bool active = true;
+                            Decoder decoder = Encoding.UTF8.GetDecoder();
                             while (active) {
                                 byte[] buffer = new byte[1024];
                                 string received = "";
@@ -97,7 +107,9 @@ namespace SBComServer
                                 do {
                                     try {
                                         bytesReceived = clientSocket.Receive(buffer, SocketFlags.None);
-                                        received += Encoding.UTF8.GetString(buffer, 0, bytesReceived);
+                                        char[] chars = new char[decoder.GetCharCount(buffer, 0, bytesReceived)];
+                                        decoder.GetChars(buffer, 0, bytesReceived, chars, 0);
+                                        received += new string(chars);
                                     }
                                     catch (SocketException e) {
                                         Logging.Log(e.ToString());
@@ -121,11 +133,14 @@ namespace SBComServer
                                 }
                             }
                             Logging.Log($"Lost connection to {clientSocket.RemoteEndPoint}");
-                            ServerHelper.ClientSockets.Remove(clientSocket);
-                            Logging.Log("Current Sockets -----");
-                            foreach (Socket cS in ServerHelper.ClientSockets) {
-                                Logging.Log($"{cS.RemoteEndPoint}");
+                            lock (ServerHelper.ClientSockets) {
+                                ServerHelper.ClientSockets.Remove(clientSocket);
+                                Logging.Log("Current Sockets -----");
+                                foreach (Socket cS in ServerHelper.ClientSockets) {
+                                    Logging.Log($"{cS.RemoteEndPoint}");
+                                }
                             }
+                            clientSocket.Close();
                         });
                         thread.Start();
                     }
@@ -433,7 +448,7 @@ namespace SBComServer
 
                         if (substrings.Length > 4) {
                             for (int i = 4, l = substrings.Length; i < l; i++) {
-                                tempContent += substrings[i];
+                                tempContent += ServerHelper.MessageBreak + substrings[i];
                             }
                         }
 
@@ -630,16 +645,20 @@ namespace SBComServer
                 try {
                     if (ProcessTCPMessage(dequeued.MessageContents.Replace(ServerHelper.EndOfMessage, ""), dequeued.Client)) {
                         byte[] buffer = Encoding.UTF8.GetBytes(dequeued.MessageContents);
-                        foreach (Socket cs in ServerHelper.ClientSockets) {
-                            if (cs != dequeued.Client) {
-                                cs.Send(buffer, SocketFlags.None);
+                        lock (ServerHelper.ClientSockets) {
+                            foreach (Socket cs in ServerHelper.ClientSockets) {
+                                if (cs != dequeued.Client) {
+                                    cs.Send(buffer, SocketFlags.None);
+                                }
                             }
                         }
                     }
                 }
-                catch {
-                    // only if an exception occurs, fire off a new thread to start the queue processing again
+                catch (Exception e) {
+                    Logging.Log($"TCP Message Error: <MESSAGE> - {dequeued.MessageContents} - {e.Message}");
+                    // only if an exception occurs, fire off a new thread to carry on with the queue in place of this one
                     ThreadPool.UnsafeQueueUserWorkItem(ProcessQueuedItems, null);
+                    break;
                 }
             }
         }
@@ -666,8 +685,10 @@ namespace SBComServer
         public static void SendToAll(string message)
         {
             byte[] buffer = Encoding.UTF8.GetBytes(message);
-            foreach (Socket s in ClientSockets) {
-                s.Send(buffer, SocketFlags.None);
+            lock (ClientSockets) {
+                foreach (Socket s in ClientSockets) {
+                    s.Send(buffer, SocketFlags.None);
+                }
             }
         }
 
@@ -723,9 +744,15 @@ namespace SBComServer
             byte[] buffer;
             buffer = Encoding.UTF8.GetBytes("ED" + EndOfMessage);
 
-            foreach (Socket s in ClientSockets) {
-                s.Send(buffer, SocketFlags.None);
+            lock (ClientSockets) {
+                foreach (Socket s in ClientSockets) {
+                    s.Send(buffer, SocketFlags.None);
+                    // Each connection's own thread then sees it end and closes it
+                    s.Shutdown(SocketShutdown.Both);
+                }
+                ClientSockets.Clear();
             }
+            serverSocket?.Close();
         }
 
         public static bool CopySituationBoard(string destinationDir)
@@ -784,10 +811,9 @@ namespace SBComServer
                 XmlSerializer test = new XmlSerializer(typeof(SerializedData));
 
                 try {
-                    TextWriter writer = new StreamWriter(SBpath);
-                    test.Serialize(writer, objectData);
-                    writer.Close();
-                    writer.Dispose();
+                    using (TextWriter writer = new StreamWriter(SBpath)) {
+                        test.Serialize(writer, objectData);
+                    }
                     success = true;
                 }
                 catch (Exception e) {

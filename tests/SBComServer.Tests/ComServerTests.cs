@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace SBComServer.Tests
@@ -75,6 +78,20 @@ namespace SBComServer.Tests
         [Fact]
         public void UpdateSubject_SendsSU_Or13ForAnUnknownId()
         {
+            // Boards that come and go while the host updates take nothing from the others. They only
+            // half-close: a reset connection would make Mono's RemoteEndPoint throw on the server.
+            Task<List<TcpClient>> comeAndGo = Task.Run(() => {
+                List<TcpClient> boards = new List<TcpClient>();
+                for (int i = 0; i < 300; i++, Thread.Sleep(2)) {
+                    boards.Add(new TcpClient("127.0.0.1", 4836));
+                    boards.Last().Client.Shutdown(SocketShutdown.Send);
+                }
+                return boards;
+            });
+            while (!comeAndGo.IsCompleted) {
+                Assert.Equal("00", _server.UpdateSubject("0", "Jane Churn"));
+            }
+
             Assert.Equal("00", _server.UpdateSubject("0", "Jane Renamed", "1980-02-04"));
             Assert.Equal("SU:~~:0:~~:Jane Renamed:~~:1980-02-04", _satellite.Expect("SU:~~:0:~~:Jane Renamed"));
             Assert.Equal("13", _server.UpdateSubject("77", "Nobody"));
@@ -116,6 +133,12 @@ namespace SBComServer.Tests
             _primary.Send("BU:~~:0:~~:2:~~:hello board");
             Assert.Equal("BU:~~:0:~~:2:~~:hello board", _satellite.Expect("BU:~~:0:~~:2:"));
             Assert.Contains("<Text>hello board</Text>", IncidentDataFile);
+
+            // A message that fails (an unknown subject) holds up none of those after it, nor their order.
+            _primary.Send(string.Join("<|EOM|>", Enumerable.Range(0, 20).Select(i => "BU:~~:77:~~:5:~~:lost<|EOM|>BU:~~:0:~~:5:~~:" + i)));
+            for (int i = 0; i < 20; i++) {
+                Assert.Equal("BU:~~:0:~~:5:~~:" + i, _satellite.Expect("BU:~~:0:~~:5:"));
+            }
 
             _satellite.Send("BS:~~:3:~~:Threats:><:#FF0000:><:#FFFFFF:><:Arial:><:Bold:><:big:><:#000000:><:#FFFFFF:><:Arial:><:Regular:><:16");
             _satellite.Send("BS:~~:3:~~:Threats:><:#FF0000:><:#FFFFFF:><:Arial:><:Bold:><:22:><:#000000:><:#FFFFFF:><:Arial:><:Regular:><:16");
@@ -195,6 +218,11 @@ namespace SBComServer.Tests
             Assert.Equal("ED", _primary.Expect("ED"));
             Assert.Equal("ED", _satellite.Expect("ED"));
             Assert.Equal("00", _server.GetServerStatus());
+
+            // The connections and the port are given up, so the incident can start again.
+            Assert.StartsWith("The server closed the connection", Assert.Throws<IOException>(() => _satellite.Expect("")).Message);
+            Assert.Equal("02", _server.StartSBServer(Path.Combine(_fixture.Root, "incident")));
+            _server.EndIncident();
         }
     }
 }
