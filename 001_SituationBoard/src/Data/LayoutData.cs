@@ -215,6 +215,10 @@ namespace SituationBoard.Data
                     }
                 }
             }
+            else
+            {
+                return "Error establishing Database";
+            }
             return "";
 
         }
@@ -276,7 +280,10 @@ namespace SituationBoard.Data
                     errorMessage = ex.Message;
                 }
             }
-            // Also empty when CheckLayoutDB fails, and then nothing is added.
+            else
+            {
+                errorMessage = "Error establishing Database";
+            }
             return errorMessage;
         }
 
@@ -356,15 +363,18 @@ namespace SituationBoard.Data
                 }
             }
 
-            // Cleared whether or not the save succeeded.
-            CurrentLayoutChanged = false;
+            // Cleared only once the columns have been saved.
+            if (result && saveColumns)
+            {
+                CurrentLayoutChanged = false;
+            }
             return result;
 
         }
 
         /// <summary>
         /// layoutToDelete is a LayoutID. Returns an empty string on success or when no row had that
-        /// id, otherwise a message.
+        /// id, otherwise a message, and then neither the database nor Layouts has changed.
         /// </summary>
         public static string DeleteLayout(int layoutToDelete)
         {
@@ -376,6 +386,7 @@ namespace SituationBoard.Data
                 return result;
             }
 
+            List<ColumnLayout> layoutsBefore = new(Layouts);
             if (CheckLayoutDB())
             {
                 try
@@ -386,6 +397,8 @@ namespace SituationBoard.Data
 
                         using (TransactionScope transactionScope = new TransactionScope())
                         {
+                            // Opened before the scope, so the connection joins it here.
+                            connection.EnlistTransaction(Transaction.Current);
                             int count = 1;
                             if (connection.Execute("DELETE FROM Layouts WHERE id=@Id;", new { Id = layoutToDelete }) > 0)
                             {
@@ -412,13 +425,24 @@ namespace SituationBoard.Data
 
 
                             }
+                            transactionScope.Complete();
                         }
                     }
                 }
                 catch (Exception ex)
                 {
+                    // The database rolled back, so the list goes back to it: ids follow positions.
+                    Layouts = layoutsBefore;
+                    for (int i = 0; i < Layouts.Count; i++)
+                    {
+                        Layouts[i].LayoutID = i + 1;
+                    }
                     result = ex.Message;
                 }
+            }
+            else
+            {
+                result = "Error establishing Database";
             }
             return result;
         }

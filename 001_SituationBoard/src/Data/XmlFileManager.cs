@@ -34,7 +34,7 @@ namespace SituationBoard.Data
                         new XmlAttributeEventHandler(serializer_UnknownAttribute);
 
 
-                    FileStream fs = new(xmlfile, FileMode.Open);
+                    using FileStream fs = new(xmlfile, FileMode.Open, FileAccess.Read);
                     SerializedData? deserialized = (SerializedData?)serializer.Deserialize(fs);
                     
                     if(deserialized is not null)

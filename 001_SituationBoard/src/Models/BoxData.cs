@@ -124,18 +124,22 @@ namespace SituationBoard.Models
 
         private void UpdateTimer()
         {
-            if (Timer.Enabled)
+            // Under the same lock as Timer_Elapsed, so a keystroke lands wholly before or after it.
+            lock (Timer)
             {
-                Timer.Stop();
+                if (Timer.Enabled)
+                {
+                    Timer.Stop();
+                }
+
+                _thisBeingEdited = true;
+                BeingEdited = true;
+
+                // Sent on every keystroke, not only the first.
+                TCPManager.TCPClient?.SendMessage(new string[] { "BT", SubjectID.ToString(), BoxID.ToString(), "START" }); // Notify tcp clients that we are "typing" in box
+
+                Timer.Start();
             }
-
-            _thisBeingEdited = true;
-            BeingEdited = true;
-            
-            // Sent on every keystroke, not only the first.
-            TCPManager.TCPClient?.SendMessage(new string[] { "BT", SubjectID.ToString(), BoxID.ToString(), "START" }); // Notify tcp clients that we are "typing" in box
-
-            Timer.Start();
         }
 
         // The timer counts down from any time that the field is updated. When it reaches 0 seconds (5 seconds total by default), it sends the data automatically to the server
@@ -143,15 +147,18 @@ namespace SituationBoard.Models
         {
             // Raised on a thread-pool thread, so handlers of UpdateTimerElapsed and
             // BeingEditedChanged run off the UI thread.
-            Timer.Stop();
-            if (_thisBeingEdited)
+            lock (Timer)
             {
-                _text = _updateText;
-                TCPManager.TCPClient?.SendMessage(new string[] { "BU", SubjectID.ToString(), BoxID.ToString(), _updateText });
+                Timer.Stop();
+                if (_thisBeingEdited)
+                {
+                    _text = _updateText;
+                    TCPManager.TCPClient?.SendMessage(new string[] { "BU", SubjectID.ToString(), BoxID.ToString(), _updateText });
+                }
+                BeingEdited = false;
+                _thisBeingEdited = false;
+                UpdateTimerElapsed?.Invoke();
             }
-            BeingEdited = false;
-            _thisBeingEdited = false;
-            UpdateTimerElapsed?.Invoke();
         }
     }
 }

@@ -176,6 +176,11 @@ namespace SituationBoard.Stores
                         MessageBox.Show(App.Current.MainWindow, "Error retrieving layout data:\n" + ret, "836 Situation Board", MessageBoxButton.OK, MessageBoxImage.Error);
                         okay = false;
                     }
+                    else if (layoutnum <= LayoutData.Layouts.Count)
+                    {
+                        _currentLayout = LayoutData.Layouts[layoutnum - 1];
+                        LayoutData.CurrentLayout = layoutnum;
+                    }
                 }
 
                 // When the requested number is past the end, layouts are renumbered 1..n in list

@@ -59,7 +59,7 @@ namespace SituationBoard.ViewModels
             }
             else
             {
-                SelectedBox.IsEditWindowOpen = true;
+                box.IsEditWindowOpen = true;
             }
 
             // Create categories for available fonts
@@ -129,6 +129,12 @@ namespace SituationBoard.ViewModels
             // Update UI
             Application.Current.Dispatcher.BeginInvoke(() =>
             {
+                // Unsaved edits are kept; the box is read again once they are saved or undone
+                if (!IsSaved)
+                {
+                    return;
+                }
+
                 // Update selected box from local collection
                 SelectedBox = BoxesCollection[_boxID];
 
@@ -400,10 +406,12 @@ namespace SituationBoard.ViewModels
 
         public void DoneEditing()
         {
+            _boxstore.BoxesUpdated -= _boxstore_BoxesUpdated;
+
             // Only non-manager windows set the editing flag, so only they clear it.
             if (IsManager == false)
             {
-                _newBox.IsEditWindowOpen = false;
+                _oldBox.IsEditWindowOpen = false;
             }
         }
 

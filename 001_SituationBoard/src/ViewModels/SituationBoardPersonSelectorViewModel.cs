@@ -41,8 +41,8 @@ public class SituationBoardPersonSelectorViewModel : ViewModelBase
 
     protected override void Dispose()
     {
-        // Only SelectedSubjectChanged is detached here; SelectedSubjectUpdated stays subscribed.
         _selectedSubjectStore.SelectedSubjectChanged -= _selectedSubjectStore_SelectedSubjectChanged;
+        _selectedSubjectStore.SelectedSubjectUpdated -= _selectedSubjectStore_SelectedSubjectChanged;
         base.Dispose();
     }
 

@@ -138,9 +138,9 @@ public class SituationBoardViewModel : ViewModelBase
         {
             HelperStore.SatelliteCanEditBoxes = value;
             string[] res = { "ST", "O3", value.ToString() };
-            // No change notification is raised here, so CanSatEditBoxes is not refreshed by this
-            // setter.
             TCPManager.TCPClient?.SendMessage(res);
+            OnPropertyChanged(nameof(SatelliteEditBoxes));
+            OnPropertyChanged(nameof(CanSatEditBoxes));
         }
     }
 
