@@ -8,7 +8,7 @@ namespace SBComServer {
     public class BoxData {
         public delegate void BoxDataUpdated();
 
-        public BoxData.BoxDataUpdated UpdateTimerElapsed;
+        public BoxDataUpdated UpdateTimerElapsed;
 
         /// <summary>
         /// Edit lock lifetime: nine seconds after the last BeingEdited = true, the elapsed handler

@@ -38,49 +38,47 @@ namespace SBComServer {
         /// empty, then replaces everything with the incident file if one exists.
         /// </summary>
         public static IncidentData GetIncidentData() {
-            bool flag1 = false;
-            SerializedData serializedData1 = new SerializedData();
+            bool defaultsAdded = false;
+            SerializedData serializedData = new SerializedData();
             if (CheckIncidentFileExists(DefaultPath))
-                serializedData1 = GetSerializedData(DefaultPath);
-            // serializedData2 is the same object as serializedData1, not a copy.
-            SerializedData serializedData2 = serializedData1;
-            if (serializedData2.Boxes.Count == 0) {
-                serializedData2.Boxes.Add(new Box(0, "Hooks"));
-                serializedData2.Boxes.Add(new Box(1, "Triggers"));
-                serializedData2.Boxes.Add(new Box(2, "Demands"));
-                serializedData2.Boxes.Add(new Box(3, "Other"));
-                serializedData2.Boxes.Add(new Box(4, "Likes"));
-                serializedData2.Boxes.Add(new Box(5, "Dislikes"));
-                serializedData2.Boxes.Add(new Box(6, "Surrender Plan"));
-                serializedData2.Boxes.Add(new Box(7, "Info 1"));
-                serializedData2.Boxes.Add(new Box(8, "Info 2"));
-                serializedData2.Boxes.Add(new Box(9, "Info 3"));
-                flag1 = true;
+                serializedData = GetSerializedData(DefaultPath);
+            if (serializedData.Boxes.Count == 0) {
+                serializedData.Boxes.Add(new Box(0, "Hooks"));
+                serializedData.Boxes.Add(new Box(1, "Triggers"));
+                serializedData.Boxes.Add(new Box(2, "Demands"));
+                serializedData.Boxes.Add(new Box(3, "Other"));
+                serializedData.Boxes.Add(new Box(4, "Likes"));
+                serializedData.Boxes.Add(new Box(5, "Dislikes"));
+                serializedData.Boxes.Add(new Box(6, "Surrender Plan"));
+                serializedData.Boxes.Add(new Box(7, "Info 1"));
+                serializedData.Boxes.Add(new Box(8, "Info 2"));
+                serializedData.Boxes.Add(new Box(9, "Info 3"));
+                defaultsAdded = true;
             }
-            if (serializedData2.Columns.Count == 0) {
+            if (serializedData.Columns.Count == 0) {
                 // Default layout: columns 0, 1 and 2 shown, holding boxes 0, 1, and 2 over 3; the
                 // last two are hidden and pair 4 with 5 and 6 with 7. Boxes 8 and 9 are in no
                 // column.
-                serializedData2.Columns.Add(new Column(1, 0, new int?(), 1.0, 1.0, 1.0));
-                serializedData2.Columns.Add(new Column(1, 1, new int?(), 1.0, 1.0, 1.0));
-                serializedData2.Columns.Add(new Column(1, 2, new int?(3), 1.0, 1.0, 1.0));
-                serializedData2.Columns.Add(new Column(0, 4, new int?(5), 1.0, 1.0, 1.0));
-                serializedData2.Columns.Add(new Column(0, 6, new int?(7), 1.0, 1.0, 1.0));
-                flag1 = true;
+                serializedData.Columns.Add(new Column(1, 0, null, 1.0, 1.0, 1.0));
+                serializedData.Columns.Add(new Column(1, 1, null, 1.0, 1.0, 1.0));
+                serializedData.Columns.Add(new Column(1, 2, 3, 1.0, 1.0, 1.0));
+                serializedData.Columns.Add(new Column(0, 4, 5, 1.0, 1.0, 1.0));
+                serializedData.Columns.Add(new Column(0, 6, 7, 1.0, 1.0, 1.0));
+                defaultsAdded = true;
             }
             // Defaults are appended, not replaced, so calling this twice duplicates defaultBoxes
             // and defaultColumns.
-            foreach (Box box in serializedData2.Boxes)
+            foreach (Box box in serializedData.Boxes)
                 defaultBoxes.Add((Box)box.Clone());
-            foreach (Column column in serializedData2.Columns)
+            foreach (Column column in serializedData.Columns)
                 defaultColumns.Add((Column)column.Clone());
             // A defaults file that exists but could not be read is left as it is.
-            if (flag1 && !File.Exists(DefaultPath))
-                WriteData(serializedData2, 1);
+            if (defaultsAdded && !File.Exists(DefaultPath))
+                WriteData(serializedData, 1);
             if (CheckIncidentFileExists(IncidentPath))
-                serializedData2 = GetSerializedData(IncidentPath);
+                serializedData = GetSerializedData(IncidentPath);
             IncidentData incidentData = new IncidentData();
-            incidentData.AssignSerializedData(serializedData2);
+            incidentData.AssignSerializedData(serializedData);
             return incidentData;
         }
 

@@ -30,15 +30,15 @@ namespace SBComServer {
         /// (0), (2,3) and (2) give "0","2","3".
         /// </summary>
         public List<string> GetVisibleBoxes() {
-            List<string> stringList = new List<string>();
+            List<string> visibleBoxes = new List<string>();
             if (PrimaryLayout.Count < 1)
-                return stringList;
+                return visibleBoxes;
             foreach (Column column in PrimaryLayout) {
-                stringList.Add(column.Box1.ToString());
+                visibleBoxes.Add(column.Box1.ToString());
                 if (column.Box2.HasValue)
-                    stringList.Add(column.Box2.ToString());
+                    visibleBoxes.Add(column.Box2.ToString());
             }
-            return stringList.Distinct().ToList();
+            return visibleBoxes.Distinct().ToList();
         }
     }
 }

@@ -785,7 +785,6 @@ namespace SBComServer
         public static System.Diagnostics.Process IsProgramRunning(string path)
         {
             System.Diagnostics.Process incidentProcess = null;
-            _ = Path.GetDirectoryName(path);
             System.Diagnostics.Process[] pname = System.Diagnostics.Process.GetProcessesByName("SituationBoard");
             foreach (System.Diagnostics.Process px in pname) {
                 incidentProcess = px;
@@ -808,11 +807,11 @@ namespace SBComServer
                 string SBpath = Path.Combine(filepath, "SituationBoard" + '\\');
                 SBpath = Path.Combine(SBpath, "SBData.xml");
                 SerializedData objectData = new SerializedData(incidentData);
-                XmlSerializer test = new XmlSerializer(typeof(SerializedData));
+                XmlSerializer xmlSerializer = new XmlSerializer(typeof(SerializedData));
 
                 try {
                     using (TextWriter writer = new StreamWriter(SBpath)) {
-                        test.Serialize(writer, objectData);
+                        xmlSerializer.Serialize(writer, objectData);
                     }
                     success = true;
                 }

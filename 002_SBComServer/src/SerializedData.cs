@@ -18,9 +18,9 @@ namespace SBComServer {
         /// rather than copying them.
         /// </summary>
         public SerializedData(IncidentData data) {
-            foreach (Subject allSubject in data.AllSubjects) {
-                RawSubjects.Add(new RawSubject(allSubject.Id, allSubject.Name, allSubject.DOB));
-                foreach (BoxData box in allSubject.Boxes)
+            foreach (Subject subject in data.AllSubjects) {
+                RawSubjects.Add(new RawSubject(subject.Id, subject.Name, subject.DOB));
+                foreach (BoxData box in subject.Boxes)
                     RawBoxDatas.Add(new RawBoxData(box.BoxID, box.SubjectID, box.Text));
             }
             Boxes = data.Boxes;
