@@ -29,11 +29,11 @@ namespace SituationBoard
         public App()
         {
             // Initialize data
-            var level1 = new Models.Subject(99, "Loading", "Loading");
+            var loadingSubject = new Models.Subject(99, "Loading", "Loading");
             // The placeholder must stay at index 0, because every failed local load writes its
             // status message into AllSubjects[0].
-            _allSubjectsStore.AllSubjects.Add(level1);
-            _selectedSubjectStore.SelectedSubject = level1;
+            _allSubjectsStore.AllSubjects.Add(loadingSubject);
+            _selectedSubjectStore.SelectedSubject = loadingSubject;
             int layout = SituationBoard.Properties.Settings.Default.Layout;
             HelperStore.ApplyLayoutToAll = SituationBoard.Properties.Settings.Default.ApplyLayoutToAll;
             HelperStore.SatelliteCanSetLayout = SituationBoard.Properties.Settings.Default.SatelliteCanSetLayout;

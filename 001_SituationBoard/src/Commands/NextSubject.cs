@@ -1,4 +1,3 @@
-using SituationBoard.Models;
 using SituationBoard.Stores;
 
 namespace SituationBoard.Commands
@@ -48,12 +47,9 @@ namespace SituationBoard.Commands
 
         public override void Execute(object? parameter)
         {
-            int i = index;
-            i++;
             // Relies on CanExecute for the bounds. Setting the selection raises
             // SelectedSubjectChanged, which refreshes index.
-            Subject? temp = _allSubjectsStore.AllSubjects[i];
-            _selectedSubjectStore.SelectedSubject = temp!;
+            _selectedSubjectStore.SelectedSubject = _allSubjectsStore.AllSubjects[index + 1];
         }
     }
 }

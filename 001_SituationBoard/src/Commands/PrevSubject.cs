@@ -1,4 +1,3 @@
-using SituationBoard.Models;
 using SituationBoard.Stores;
 
 namespace SituationBoard.Commands
@@ -37,12 +36,9 @@ namespace SituationBoard.Commands
 
         public override void Execute(object? parameter)
         {
-            int i = index;
-            i--;
             // Relies on CanExecute keeping index above 0. Setting the selection refreshes index
             // through the handler.
-            Subject? temp = _allSubjectsStore.AllSubjects[i];
-            _selectedSubjectStore.SelectedSubject = temp!;
+            _selectedSubjectStore.SelectedSubject = _allSubjectsStore.AllSubjects[index - 1];
         }
     }
 }

@@ -66,10 +66,8 @@ namespace SituationBoard.Stores
             // Rebuilt from scratch, so boxes in hidden columns drop out of the list.
             VisibleBoxes.Clear();
 
-            int col = 1;
             foreach (Column vmcol in newlayout)
             {
-                col++;
                 if (vmcol.Visible == 1)
                 {
                     // Lists box IDs of visible columns in column order, Box1 before Box2.
